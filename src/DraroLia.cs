@@ -68,10 +68,9 @@ namespace DraroLia
                     }
                 }
 			}
-			catch (Exception ex)
+			catch (Exception)
 			{
-				// Rethrowing with throw ex resets the stack trace to this method.
-				throw ex;
+				throw;
 			}
 			finally
 			{
@@ -114,9 +113,9 @@ namespace DraroLia
                     }
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                throw ex;
+                throw;
             }
             finally
             {
